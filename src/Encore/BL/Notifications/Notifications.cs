@@ -19,7 +19,6 @@ using Encore.DI;
 using Encore.Utilities;
 using Obtedex.HL7.HL7Encore.DAL.Interface;
 using Obtedex.HL7.HL7Encore.DataContainers;
-using Zentevik.Obtedex.TherapyDataContainers.Base;
 using Encore.SqlServer.Contract;
 using Encore.Validation;
 

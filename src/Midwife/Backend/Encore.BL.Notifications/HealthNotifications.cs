@@ -1,5 +1,4 @@
 using Encore.BL.DataParsing;
-using Encore.BL.Features;
 using Encore.DataContainers;
 using Encore.DataContainers.Communications;
 using Encore.DataContainers.Entity;

@@ -11,7 +11,7 @@ namespace Encore.BL.Notifications.NotificationGeneration
     public class ByNotificationReasonsNotificationGeneratorsFactory : IByNotificationReasonsNotificationGeneratorsFactory
     {
         public ByNotificationReasonsNotificationGeneratorsFactory()
-            : this(NotificationTypesCache.Instance) { }
+            : this(Encore.BL.Infrastructure.NotificationTypesCache.Instance) { }
 
         internal ByNotificationReasonsNotificationGeneratorsFactory(INotificationTypesCache notificationTypesCache)
         {

@@ -11,7 +11,6 @@ using System;
 using Encore.Utilities;
 using Encore.DI;
 using System.Diagnostics.CodeAnalysis;
-using Encore.Exception.Util;
 using Zentevik.Obtedex.TherapySummarization.Main;
 
 namespace Encore.BL.Notifications.NotificationGeneration

@@ -6,7 +6,6 @@ using Encore.DataContainers.Entity;
 using Encore.DataContainers.Entity.EntitySettingDefinition;
 using Encore.DataContainers.Communications;
 using Encore.Utilities;
-using Encore.Exception.Util;
 
 namespace Encore.BL.Notifications.NotificationGeneration
 {

@@ -1,7 +1,6 @@
 using Encore.DataContainers;
 using Encore.DataContainers.Communications;
 using Encore.Utilities;
-using Encore.Exception.Util;
 
 namespace Encore.BL.Notifications.NotificationGeneration
 {

@@ -8,7 +8,6 @@ using Encore.DataContainers.Communications;
 using Encore.DAL.Interface;
 using Encore.Utilities;
 using Encore.DI;
-using Encore.Exception.Util;
 
 namespace Encore.BL.Notifications.NotificationGeneration
 {

@@ -4,7 +4,6 @@ using Encore.DataContainers.People;
 using Encore.DataContainers.Entity.EntitySettingDefinition;
 using Encore.DataContainers.Communications;
 using Encore.Utilities;
-using Encore.Exception.Util;
 
 namespace Encore.BL.Notifications.NotificationGeneration
 {

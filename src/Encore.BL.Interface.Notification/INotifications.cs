@@ -1,0 +1,6 @@
+namespace Encore.BL.Interface.Notification
+{
+    public interface INotifications
+    {
+    }
+}

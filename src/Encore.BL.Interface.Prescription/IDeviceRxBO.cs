@@ -1,0 +1,7 @@
+namespace Encore.BL.Interface.Prescription
+{
+    public interface IDeviceRxBO
+    {
+        void LoadByPatientID(int patientId);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Encore.DAL.Interface
+{
+    public interface IDALTransaction
+    {
+        void BeginTransaction();
+        void CommitTransaction();
+        void RollbackTransaction();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Encore.DataContainers.Communications
+{
+    public class PhysicianNotification : Notification
+    {
+        public PhysicianNotification()
+            : base(NotificationCategory.Physician)
+        { }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Globalization;
+using Encore.DataContainers.Entity.EntitySettingDefinition;
+
+namespace Encore.DataContainers.Entity
+{
+    public class EntitySetting
+    {
+        public EntitySetting(SettingDefinition definition, object value)
+        {
+            Definition = definition;
+            Value = value;
+        }
+
+        public SettingDefinition Definition { get; private set; }
+        public object Value { get; private set; }
+
+        public T GetValue<T>()
+        {
+            return (T)Convert.ChangeType(Value, typeof(T), CultureInfo.InvariantCulture);
+        }
+    }
+}

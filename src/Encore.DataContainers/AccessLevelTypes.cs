@@ -1,0 +1,11 @@
+namespace Encore.DataContainers
+{
+    public enum AccessLevelTypes
+    {
+        None,
+        DefaultAccess,
+        PrescriptionAccess,
+        FullMgmtAccess,
+        PrescriptionFull
+    }
+}

@@ -1,0 +1,10 @@
+namespace Encore.DataContainers
+{
+    public enum ModemNotificationSearchType
+    {
+        None,
+        NotificationType,
+        Data,
+        DateCreated
+    }
+}

@@ -1,0 +1,9 @@
+namespace Encore.DataContainers
+{
+    public enum ModemNotificationsSortColumn
+    {
+        DateCreated,
+        NotificationType,
+        Data
+    }
+}

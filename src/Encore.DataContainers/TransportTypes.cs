@@ -1,0 +1,8 @@
+namespace Encore.DataContainers
+{
+    public enum TransportTypes
+    {
+        Modem,
+        Card
+    }
+}

@@ -1,0 +1,9 @@
+namespace Encore.SqlServer.Contract
+{
+    public enum FilterFunction
+    {
+        Equal,
+        LessThan,
+        GreaterThan
+    }
+}

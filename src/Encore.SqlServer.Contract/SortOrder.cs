@@ -1,0 +1,8 @@
+namespace Encore.SqlServer.Contract
+{
+    public enum SortOrder
+    {
+        Ascending,
+        Descending
+    }
+}

@@ -1,0 +1,7 @@
+namespace Encore.Utilities
+{
+    public interface ISource<T>
+    {
+        T Load();
+    }
+}
