@@ -17,10 +17,10 @@ namespace Encore.BL.Notifications.Tests
             Notifications.GenerateNotifications(companyId, patientId, reasons, data, TransportTypes.Modem);
         }
 
-        /// <summary>Days ending today, of which the first compliantDays have 5 hours of use and the rest 2.</summary>
+        /// <summary>Days ending today, of which the first compliantDays have 4 hours of use (just compliant) and the rest 2.</summary>
         private static void Usage(int patientId, int days, int compliantDays)
         {
-            Days(patientId, days, (day, i) => Usage(day, i < compliantDays ? 5 : 2));
+            Days(patientId, days, (day, i) => Usage(day, i < compliantDays ? 4 : 2));
         }
 
         [Fact]
@@ -28,12 +28,13 @@ namespace Encore.BL.Notifications.Tests
         {
             Settings(1, On(EntitySettingDefinitions.NotificationFlagCompliance));
             Usage(1, 30, 15);
+            Store.TherapyDays[1].RemoveRange(15, 10); // missing days count as days without use
 
             Generate(1, NotificationEvent.TherapyDataDownload);
 
             var notes = NotesOf(1);
             Assert.Equal("50", notes.Single(note => note.Type == NotificationType.NotEnoughDaysOfUsage).Data);
-            Assert.Equal("3.5", notes.Single(note => note.Type == NotificationType.LowHoursOfUsage).Data);
+            Assert.Equal("2.3", notes.Single(note => note.Type == NotificationType.LowHoursOfUsage).Data);
         }
 
         [Fact]
@@ -43,7 +44,7 @@ namespace Encore.BL.Notifications.Tests
             Usage(1, 29, 0);
             Usage(2, 30, 0);
             Settings(3, On(EntitySettingDefinitions.NotificationFlagCompliance));
-            Usage(3, 30, 21);
+            Usage(3, 30, 30);
             Settings(4, On(EntitySettingDefinitions.NotificationFlagCompliance), new EntitySetting(EntitySettingDefinitions.MinimumComplianceScore, 60), new EntitySetting(EntitySettingDefinitions.MinHoursPerDay, 3));
             Usage(4, 30, 20);
 
