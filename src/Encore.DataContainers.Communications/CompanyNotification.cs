@@ -1,5 +1,3 @@
-using Encore.DataContainers;
-
 namespace Encore.DataContainers.Communications
 {
     public class CompanyNotification : Notification

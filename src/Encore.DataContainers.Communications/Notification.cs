@@ -1,5 +1,4 @@
 using System;
-using Encore.DataContainers;
 
 namespace Encore.DataContainers.Communications
 {

@@ -1,5 +1,4 @@
 using System;
-using Encore.DataContainers;
 using Encore.DataContainers.People;
 
 namespace Encore.DataContainers.Communications

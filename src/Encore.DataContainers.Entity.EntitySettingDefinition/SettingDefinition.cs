@@ -1,5 +1,3 @@
-using Encore.DataContainers.Entity;
-
 namespace Encore.DataContainers.Entity.EntitySettingDefinition
 {
     public class SettingDefinition

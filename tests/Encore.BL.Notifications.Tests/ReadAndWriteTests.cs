@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using Encore.DataContainers;
 using Encore.DataContainers.Communications;
 using Encore.DataContainers.People;
 using Encore.DataContainers.Prescription;
-using Encore.DataContainers.Security;
 using Encore.SqlServer.Contract;
 using EncoreDatabase;
 using Obtedex.HL7.HL7Encore.DataContainers;
