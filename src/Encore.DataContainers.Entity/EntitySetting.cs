@@ -13,7 +13,7 @@ namespace Encore.DataContainers.Entity
         }
 
         public SettingDefinition Definition { get; private set; }
-        public object Value { get; private set; }
+        private object Value { get; set; }
 
         public T GetValue<T>()
         {

@@ -14,8 +14,8 @@ namespace Encore.DataContainers
             AccessLevel = accessLevel;
         }
 
-        public T Carried { get; set; }
-        public AccessLevelTypes AccessLevel { get; set; }
+        public T Carried { get; private set; }
+        public AccessLevelTypes AccessLevel { get; private set; }
 
         public int CompareTo(AccessLevelCarrier<T> other)
         {

@@ -9,8 +9,6 @@ namespace Encore.Utilities
     {
         public Lazy(Func<T> factory)
         {
-            ArgumentValidator.CheckForNullReference(factory, "factory");
-
             Factory = factory;
         }
 

@@ -5,6 +5,8 @@ using Encore.DataContainers;
 using Encore.DataContainers.Communications;
 using Encore.DataContainers.People;
 using Encore.DataContainers.Prescription;
+using Encore.DI;
+using Encore.Exception;
 using Encore.SqlServer.Contract;
 using EncoreDatabase;
 using Obtedex.HL7.HL7Encore.DataContainers;
@@ -168,6 +170,12 @@ namespace Encore.BL.Notifications.Tests
             Assert.True(NotesOf(1).Single(note => note.ID == questionnaire.ID).QuestionnaireFlag);
             Assert.Equal("to the physician", Store.Notifications.OfType<PhysicianNotification>().Single().Data);
             Assert.Equal(2, ModemNotes("clinician").Count);
+        }
+
+        [Fact]
+        public void AnIdThatObjectsXmlDoesNotNameIsRefusedByName()
+        {
+            Assert.Contains("NoSuchDataAccess", Assert.Throws<EncoreNetException>(() => DIContext.GetObject("NoSuchDataAccess")).Message);
         }
 
         [Fact]
