@@ -30,14 +30,13 @@ namespace Encore.BL
             if (firstDayOfUsage == null)
                 return null;
 
-            var period = days.Where(day => day.Date >= firstDayOfUsage.Date).ToList();
             int dateRangeInclusive = (days.Last().Date - firstDayOfUsage.Date).Days + 1;
 
             return new PatientCompliance
             {
                 DateRangeInclusive = dateRangeInclusive,
-                CompliancePercentage = period.Count(SummarizedTherapyDataRetriever.IsCompliant) * 100 / dateRangeInclusive,
-                AverageHoursUsed = period.Where(SummarizedTherapyDataRetriever.HasUsage).Sum(day => day.GetStatistic(HealthNotificationStatistics.UsageAsSeconds) / 3600) / dateRangeInclusive
+                CompliancePercentage = days.Count(SummarizedTherapyDataRetriever.IsCompliant) * 100 / dateRangeInclusive,
+                AverageHoursUsed = days.Where(SummarizedTherapyDataRetriever.HasUsage).Sum(day => day.GetStatistic(HealthNotificationStatistics.UsageAsSeconds) / 3600) / dateRangeInclusive
             };
         }
 
