@@ -17,19 +17,22 @@ namespace Encore.DI
 
         public static object GetObject(string name)
         {
-            object instance;
-            if (!Objects.TryGetValue(name, out instance))
+            lock (Objects)
             {
-                var definition = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "objects.xml")).Descendants("object")
-                    .FirstOrDefault(element => (string)element.Attribute("id") == name);
-                if (definition == null)
-                    throw new EncoreNetException("DIContext: no object with id '" + name + "' in objects.xml");
+                object instance;
+                if (!Objects.TryGetValue(name, out instance))
+                {
+                    var definition = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "objects.xml")).Descendants("object")
+                        .FirstOrDefault(element => (string)element.Attribute("id") == name);
+                    if (definition == null)
+                        throw new EncoreNetException("DIContext: no object with id '" + name + "' in objects.xml");
 
-                instance = Activator.CreateInstance(Type.GetType((string)definition.Attribute("type"), true));
-                Objects.Add(name, instance);
+                    instance = Activator.CreateInstance(Type.GetType((string)definition.Attribute("type"), true));
+                    Objects.Add(name, instance);
+                }
+
+                return instance;
             }
-
-            return instance;
         }
     }
 }

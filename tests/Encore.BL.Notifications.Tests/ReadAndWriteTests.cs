@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using Encore.DataContainers;
 using Encore.DataContainers.Communications;
 using Encore.DataContainers.People;
@@ -176,6 +179,21 @@ namespace Encore.BL.Notifications.Tests
         public void AnIdThatObjectsXmlDoesNotNameIsRefusedByName()
         {
             Assert.Contains("NoSuchDataAccess", Assert.Throws<EncoreNetException>(() => DIContext.GetObject("NoSuchDataAccess")).Message);
+        }
+
+        [Fact]
+        public void ThreadsAskingForAnIdNotYetMadeAllGetItsOneInstance()
+        {
+            var made = (Dictionary<string, object>)typeof(DIContext).GetField("Objects", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            for (var round = 0; round < 20; round++)
+            {
+                made.Remove("AppConfigDataAccess");
+                var start = new Barrier(8);
+
+                var threads = Enumerable.Range(0, 8).Select(i => Task.Factory.StartNew(() => { start.SignalAndWait(); return DIContext.GetObject("AppConfigDataAccess"); }, TaskCreationOptions.LongRunning)).ToArray();
+
+                Assert.Single(threads.Select(thread => thread.Result).Distinct());
+            }
         }
 
         [Fact]
