@@ -64,8 +64,8 @@ namespace Encore.BL.Notifications.NotificationGeneration
             var patientId = patientDetail.PatientID;
             PatientNotification notification = null;
             var doNotFireCMSCompliantNotification = false;
-            var patientTherapyDataDready = (IPatientTherapyDataDataAccess)DIContext.GetObject("PatientTherapyDataDataAccess");
-            if (patientTherapyDataDready.IsCMSComplianceTestRequired(patientId))
+            var patientTherapyDataDataAccess = (IPatientTherapyDataDataAccess)DIContext.GetObject("PatientTherapyDataDataAccess");
+            if (patientTherapyDataDataAccess.IsCMSComplianceTestRequired(patientId))
             {
                 DateTime? cmsComplianceStartDate = null;
                 DateTime? cmsComplianceEndDate = null;
@@ -81,7 +81,7 @@ namespace Encore.BL.Notifications.NotificationGeneration
                         if (best30DayStart.HasValue && best30DayStart >= Utility.MinSqlDateTime
                             && best30DayEnd.HasValue && best30DayEnd >= Utility.MinSqlDateTime)
                         {
-                            patientTherapyDataDready.UpdateBest30DayPeriod(patientId, best30DayStart.Value, best30DayEnd.Value, periodAggregateScore);
+                            patientTherapyDataDataAccess.UpdateBest30DayPeriod(patientId, best30DayStart.Value, best30DayEnd.Value, periodAggregateScore);
                         }
 
                         if (returnCode == Best30in90ReturnCode.PatientComplianceCMS)
