@@ -18,7 +18,7 @@ namespace Encore.BL.Notifications.NotificationGeneration
     public class CMSComplianceAchievedPatientNotificationGenerator : AbstractPatientNotificationGenerator
     {
         public CMSComplianceAchievedPatientNotificationGenerator(NotificationEvent notificationReason, int companyId, Patient patient, ISource<IEntitySettings> patientSettingsSource)
-            : this(notificationReason, companyId, patient, patientSettingsSource, (INotificationDataAccess)DIContext.GetObject("NotificationDataAccess"), (IPatientTherapyDataFacade)Encore.BL.PatientTherapyDataFacade.Factory())
+            : this(notificationReason, companyId, patient, patientSettingsSource, (INotificationDataAccess)DIContext.GetObject("NotificationDataAccess"), Encore.BL.PatientTherapyDataFacade.Factory())
         { }
 
         public CMSComplianceAchievedPatientNotificationGenerator(NotificationEvent notificationReason, int companyId, Patient patient, ISource<IEntitySettings> patientSettingsSource, INotificationDataAccess notificationDataAccess, IPatientTherapyDataFacade patientTherapyDataFacade)
@@ -46,8 +46,7 @@ namespace Encore.BL.Notifications.NotificationGeneration
                 var patientSettings = PatientSettingsSource.Load();
                 var cmsNotificationFlag = patientSettings.GetSettingByDefinition(EntitySettingDefinitions.NotificationFlagCMSCompliance).GetValue<bool>();
 
-                var notification = FireCMSComplianceAchieved(Patient, cmsNotificationFlag);
-                return notification;
+                return FireCMSComplianceAchieved(Patient, cmsNotificationFlag);
             }
             else
                 return null;

@@ -14,7 +14,7 @@ namespace Encore.BL.Notifications.NotificationGeneration
     public class OximetryDataAvailablePatientNotificationGenerator : AbstractPatientNotificationGenerator
     {
         public OximetryDataAvailablePatientNotificationGenerator(NotificationEvent notificationReason, Patient patient, ISource<IEntitySettings> patientSettingsSource)
-            : this(notificationReason, patient, patientSettingsSource, (IPatientTherapyDataFacade)Encore.BL.PatientTherapyDataFacade.Factory())
+            : this(notificationReason, patient, patientSettingsSource, Encore.BL.PatientTherapyDataFacade.Factory())
         { }
 
         public OximetryDataAvailablePatientNotificationGenerator(NotificationEvent notificationReason, Patient patient, ISource<IEntitySettings> patientSettingsSource, IPatientTherapyDataFacade patientTherapyDataFacade)

@@ -672,8 +672,7 @@ namespace Encore.BL.Notifications
         /// <returns> return the list of modem notifications</returns>
         public IList<CompanyNotification> GetModemNotificationsForCompanyByUser(string username, int companyID, int pageNumber, int pageSize, ModemNotificationSearchType searchType, object searchValue, FilterFunction dateSearchOperator, SortOrder sortOrder, ModemNotificationsSortColumn sortColumn, out int totalNumberOfRecords)
         {
-            IList<CompanyNotification> modemNotifications = NotificationDataAccess.GetModemNotificationsForCompanyByUser(username, companyID, pageNumber, pageSize, searchType, searchValue, dateSearchOperator, sortOrder, sortColumn, out totalNumberOfRecords);
-            return modemNotifications;
+            return NotificationDataAccess.GetModemNotificationsForCompanyByUser(username, companyID, pageNumber, pageSize, searchType, searchValue, dateSearchOperator, sortOrder, sortColumn, out totalNumberOfRecords);
         }
 
         public void InsertNotfication(PatientNotification patientNotification)
