@@ -109,7 +109,6 @@ namespace Encore.BL.Notifications
                         // first day of the window based on the current last day in question and the window size associated with the notification flag being considered
                         DateTime firstDayOfDataForWindow = lastDayOfData -  (TimeSpan.FromDays( actualWindowSize ) - TimeSpan.FromDays( 1 ) );
 
-                        float measuredValue = 0;
                         int daysWithUsage = 0;
                         SortedList<DateTime, HealthStats> windowData = FindDataDaysInWindow( allData, firstDayOfDataForWindow, lastDayOfData, notificationFlag );
 
